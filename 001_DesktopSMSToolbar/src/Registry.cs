@@ -63,7 +63,7 @@ public class Registry
     //Reads apps settings from the registry and form local vars
     public static void LoadSettings()
     {
-        Database.DefaultCountryCode = ((int)Conversion.Val(Registry.GetSetting("GalriFen", "DesktopSMS", "DefaultCountryCode", ""))).ToString();
+        Database.DefaultCountryCode = ((int)Conversion.Val(Registry.GetSetting("GalriFen", "DesktopSMS", "DefaultCountryCode", "44"))).ToString();
 
         if (Database.DefaultCountryCode.Length == 0)
             Database.DefaultCountryCode = "44";

@@ -22,6 +22,7 @@ public class WebFetch
 				StreamReader(receiveStream);
 			string status = response.StatusCode.ToString();
 			responseText = sr.ReadToEnd();
+			response.Close();
 		}
 		catch (Exception e)
 		{

@@ -46,7 +46,7 @@ namespace SHDocVw
             {
                 // The flag is written before the close message so the sender can see that the
                 // close was forced.
-                Registry.SaveSetting("GalriFen", "DesktopSMS", "ForceClose", "Yes");
+                global::Registry.SaveSetting("GalriFen", "DesktopSMS", "ForceClose", "Yes");
                 // Sends the same system close command as the window's close button.
                 SendMessage(hd, WM_SYSCOMMAND, SC_CLOSE, 0);
             }

@@ -1,0 +1,12 @@
+using System.Windows.Forms;
+
+namespace DesktopSMS
+{
+	public class Main : Form
+	{
+		public Main()
+		{
+			Text = "Desktop SMS Sender";
+		}
+	}
+}
