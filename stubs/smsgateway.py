@@ -3,6 +3,7 @@
 # smsgateway.example:9001 HTTPSMS gateway), which are not here. Reached as the program's HTTP proxy:
 #   python3 stubs/smsgateway.py PORT USERNAME PASSWORD CREDIT [--latest VERSION]
 # It listens on 127.0.0.1, checks the password, keeps the credit and prints each message it accepts.
+import re
 import sys
 from http.server import BaseHTTPRequestHandler, HTTPServer
 from urllib.parse import urlsplit, parse_qs
@@ -18,7 +19,7 @@ next_id = 1
 
 
 def version(text):
-    return [int(part) for part in text.split('.') if part.isdigit()]
+    return [int(part) for part in re.findall(r'\d+', text.split('+')[0])]
 
 
 class Gateway(BaseHTTPRequestHandler):
