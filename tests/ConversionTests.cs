@@ -10,10 +10,10 @@ public class ConversionTests
 	[Fact]
 	public void ConvertsToGsmAndBack()
 	{
-		// '¨' has no GSM form; '€' is an escape to the extension table
-		string gsm = CharSetConverter.convertToGSM(CharSetConverter.getWinLatinString("a@$£€¨"));
-		Assert.Equal("a\u0000\u0002\u0001\u001Be ", gsm);
-		Assert.Equal("a@$£\u0080 ", CharSetConverter.convertToASCII(Encoding.GetEncoding("windows-1252").GetBytes(gsm)));
+		// '¨' has no GSM form; '€' is an escape to the extension table; GSM has '_' at 0x11 and '§' at 0x5F
+		string gsm = CharSetConverter.convertToGSM(CharSetConverter.getWinLatinString("a@$£€¨_§"));
+		Assert.Equal("a\u0000\u0002\u0001\u001Be \u0011_", gsm);
+		Assert.Equal("a@$£\u0080 _§", CharSetConverter.convertToASCII(Encoding.GetEncoding("windows-1252").GetBytes(gsm)));
 	}
 
 	[Fact]

@@ -28,6 +28,9 @@ public class InstallToolbarTests
 		Environment.SetEnvironmentVariable("SystemRoot", Path.Combine(Gateway.Root, "bin/SystemRoot"));
 		string previous = Environment.CurrentDirectory;
 		Environment.CurrentDirectory = folder;
+		StringWriter output = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(output);
 		try
 		{
 			SHDocVw.InstallToolbar.Main();
@@ -35,10 +38,13 @@ public class InstallToolbarTests
 		finally
 		{
 			Environment.CurrentDirectory = previous;
+			Console.SetOut(console);
 		}
 
 		Assert.True(window.Join(10000));
 		Assert.Equal("DesktopSMSToolbar.DesktopSMSBand", Registry.GetKeyValue(Microsoft.Win32.Registry.ClassesRoot, @"CLSID\{e7bf86fc-0edd-40f7-8875-56526303b0e0}", ""));
 		Assert.Equal("Yes", Registry.GetSetting("GalriFen", "DesktopSMS", "ForceClose", ""));
+		// the hidden browser that showed the bar is not left running
+		Assert.EndsWith("show=True" + Environment.NewLine + "Quit" + Environment.NewLine, output.ToString());
 	}
 }

@@ -60,8 +60,6 @@ public class CharSetConverter
    ||
       (ch >=65 && ch <=90)  //chars A-Z
    ||
-      (ch == 95)     // chars _
-   ||
       (ch>=97 &&  ch <=122) // chars a-z
   ) return true;
 
@@ -72,7 +70,7 @@ public class CharSetConverter
 	public static char[] getASCIIReplacementCharacter(char ch)
 	{
 		char[] asciiChar = new char[1];
-		for (int i = 1; i < gsmConChar.Length; i = i + 2)
+		for (int i = gsmConChar.Length - 1; i > 0; i = i - 2)
 		{
 
 			if ((ushort)gsmConChar[i] == ch)

@@ -18,7 +18,8 @@ public class Registry
         if (key == null)
             return defaultValue;
         else
-            return key.GetValue(name, defaultValue).ToString();
+            using (key)
+                return key.GetValue(name, defaultValue).ToString();
     }
 
 
@@ -30,9 +31,10 @@ public class Registry
 
     public static void SetKeyValue(RegistryKey root, string path, string name, Object val)
     {
-        root.CreateSubKey(path);
+        root.CreateSubKey(path).Close();
         RegistryKey key = root.OpenSubKey(path, true);
         key.SetValue(name, val);
+        key.Close();
     }
 
     public static string GetSetting(string company, string section, string name, string defaultValue)

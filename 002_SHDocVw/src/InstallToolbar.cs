@@ -39,6 +39,7 @@ namespace SHDocVw
             ie.ShowBrowserBar(ref guid, ref hide, ref missing);
             // Hiding and then showing the bar makes the browser refresh its toolbar UI.
             ie.ShowBrowserBar(ref guid, ref show, ref missing);
+            ie.Quit();
             Thread.Sleep(500);
             // Matches the sender window by its exact title; zero means no such window is open.
             var hd = FindWindow(null, "Desktop SMS Sender");

@@ -12,7 +12,8 @@ namespace SHDocVw
                 return defaultValue;
             // A missing value yields the default, so ToString is only reached on a non-null
             // object.
-            return key.GetValue(name, defaultValue).ToString();
+            using (key)
+                return key.GetValue(name, defaultValue).ToString();
         }
         public static string GetKeyValue(RegistryKey root, string path, string name)
         {
@@ -23,9 +24,10 @@ namespace SHDocVw
         {
             // CreateSubKey makes any missing keys along the path, so the writable open that
             // follows finds the key.
-            root.CreateSubKey(path);
+            root.CreateSubKey(path).Close();
             var key = root.OpenSubKey(path, true);
             key.SetValue(name, val);
+            key.Close();
         }
         public static string GetSetting(string company, string section, string name, string defaultValue)
         {
