@@ -17,10 +17,7 @@ public class WebFetch
 		{
 			HttpWebResponse response = (HttpWebResponse)request.GetResponse();
 
-			Stream receiveStream = response.GetResponseStream();
-			StreamReader sr = new
-				StreamReader(receiveStream);
-			string status = response.StatusCode.ToString();
+			StreamReader sr = new StreamReader(response.GetResponseStream());
 			responseText = sr.ReadToEnd();
 			response.Close();
 		}
