@@ -73,7 +73,7 @@ public class CharSetConverter
 		for (int i = gsmConChar.Length - 1; i > 0; i = i - 2)
 		{
 
-			if ((ushort)gsmConChar[i] == ch)
+			if (gsmConChar[i] == ch)
 			{
 				asciiChar[0] = (char)gsmConChar[i - 1];
 				return asciiChar;
@@ -94,7 +94,7 @@ public class CharSetConverter
 		for (int i = 1; i < uniCodeChar.Length; i = i + 2)
 		{
 
-			if ((ushort)uniCodeChar[i] == ch2)
+			if (uniCodeChar[i] == ch2)
 			{
 				c[0] = (char)uniCodeChar[i - 1];
 				return c;
@@ -135,7 +135,7 @@ public class CharSetConverter
 			}
 		}
 
-		return outStr.ToString();
+		return outStr;
 	}
 
 
@@ -145,7 +145,7 @@ public class CharSetConverter
 		for (int i = 0; i < gsmConChar.Length; i = i + 2)
 		{
 
-			if ((ushort)gsmConChar[i] == ch)
+			if (gsmConChar[i] == ch)
 			{
 				gsmChar[0] = (char)gsmConChar[i + 1];
 				return gsmChar;
@@ -162,7 +162,7 @@ public class CharSetConverter
 		for (int i = 0; i < uniCodeChar.Length; i = i + 2)
 		{
 
-			if ((ushort)uniCodeChar[i] == ch)
+			if (uniCodeChar[i] == ch)
 			{
 				c[0] = (char)uniCodeChar[i + 1];
 				return c;
@@ -191,9 +191,9 @@ public class CharSetConverter
 
 	//the first byte is the ascii equivalent
 	//followed by the GSM one.
-	static int[] gsmConChar = {(int)'$' , (int)0x02,
-           (int)'@' , 0x00,
-           (int)'_' , 0x11,
+	static int[] gsmConChar = {'$' , 0x02,
+           '@' , 0x00,
+           '_' , 0x11,
            0x8E, 0x5A,
            0x95, 0x06,
            0x96, 0x75,
@@ -257,14 +257,14 @@ public class CharSetConverter
 		 };
 
 	static int[] uniCodeChar = {
-           (int) '[' , (int)0x3C,
-           (int) '\\' , (int)0x2F,
-           (int) ']' , (int)0x3E,
-           (int) '^' , (int)0x14,
-           (int) '{' , (int)0x28,
-           (int) '|' , (int)0x40,
-           (int) '}' , (int)0x29,
-           (int) '~' , (int)0x3D,
-           0x80 , (int)0x65
+           '[' , 0x3C,
+           '\\' , 0x2F,
+           ']' , 0x3E,
+           '^' , 0x14,
+           '{' , 0x28,
+           '|' , 0x40,
+           '}' , 0x29,
+           '~' , 0x3D,
+           0x80 , 0x65
          };
 }
