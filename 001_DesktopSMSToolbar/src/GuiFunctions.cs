@@ -24,9 +24,9 @@ public class GuiFunctions
 		string Destination = "";
 		try
 		{
-			string[] a = Database.ConvertRecipientsToDestinationAddresses(destinations);
-			Destination = a[1];
-			destinations = a[0];
+			string[] addresses = Database.ConvertRecipientsToDestinationAddresses(destinations);
+			Destination = addresses[1];
+			destinations = addresses[0];
 		}
 		catch (Exception bad)
 		{

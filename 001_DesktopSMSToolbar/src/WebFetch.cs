@@ -81,16 +81,16 @@ public class WebFetch
 		{
 			if (resp.Substring(0, 3).Equals("OK "))
 			{
-				string[] pair = resp.Substring(3).Split(new char[] { '\"' });
+				string[] fields = resp.Substring(3).Split(new char[] { '\"' });
 				//ok, set url and email
-				if (pair.Length >= 7)
+				if (fields.Length >= 7)
 				{
-					Registry.SaveSetting("GalriFen", "DesktopSMS", "URL", pair[1]);
-					Registry.SaveSetting("GalriFen", "DesktopSMS", "Email", pair[3]);
-					Registry.SaveSetting("GalriFen", "DesktopSMS", "HelpURL", pair[5]);
-					if (pair[6].Equals(" 1"))
+					Registry.SaveSetting("GalriFen", "DesktopSMS", "URL", fields[1]);
+					Registry.SaveSetting("GalriFen", "DesktopSMS", "Email", fields[3]);
+					Registry.SaveSetting("GalriFen", "DesktopSMS", "HelpURL", fields[5]);
+					if (fields[6].Equals(" 1"))
 					{
-						MessageBox.Show("Software update found. Please visit " + pair[1] + " to download upgrade.");
+						MessageBox.Show("Software update found. Please visit " + fields[1] + " to download upgrade.");
 					}
 
 					return true;

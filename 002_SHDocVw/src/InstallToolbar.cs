@@ -42,14 +42,14 @@ namespace SHDocVw
             ie.Quit();
             Thread.Sleep(500);
             // Matches the sender window by its exact title; zero means no such window is open.
-            var hd = FindWindow(null, "Desktop SMS Sender");
-            if (hd != 0)
+            var hWnd = FindWindow(null, "Desktop SMS Sender");
+            if (hWnd != 0)
             {
                 // The flag is written before the close message so the sender can see that the
                 // close was forced.
                 global::Registry.SaveSetting("GalriFen", "DesktopSMS", "ForceClose", "Yes");
                 // Sends the same system close command as the window's close button.
-                SendMessage(hd, WM_SYSCOMMAND, SC_CLOSE, 0);
+                SendMessage(hWnd, WM_SYSCOMMAND, SC_CLOSE, 0);
             }
         }
     }
